@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class NoviceRedpocket : BasePanel
 {
-    public virtual void OnEnter(Action f1 = null)
+    public override void OnEnter(Action f1 = null, Action f2 = null)
     {
         base.OnEnter();
         // This preloads ad (1,3) on entry.
