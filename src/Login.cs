@@ -110,7 +110,14 @@ public class Login : MonoBehaviour
 
     public void StartLogin()
     {
-        // This Android-only bridge calls into the current activity.
+        // This Android-only bridge calls into the current activity. Elsewhere no SDK answers, so
+        // login goes on as after a failed auto sign-in: the buttons, or the kept guest.
+        if (Application.platform != RuntimePlatform.Android)
+        {
+            WxAutoLoginFail();
+            return;
+        }
+
         AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
         jo.Call("refreshToken");

@@ -59,7 +59,7 @@ public class QingkongAd:BasePanel {
 		this.closeCallBack = f1;
         this.failCallback = f2;
 		// Music is stopped only when the preference is 1 (the default when unset), and the same
-		// flag decides whether OnClose resumes it.
+		// flag decides whether OnClose or a load failure resumes it.
 		int music_enabled=PlayerPrefs.GetInt("music_enabled",1);
 		isNeedStopMusic = music_enabled == 1;
 
@@ -90,6 +90,12 @@ public class QingkongAd:BasePanel {
 	public override void OnPause()
 	{
 		vp.Pause ();
+	}
+	public override void OnExit()
+	{
+		base.OnExit();
+		// 释放OnEnter申请的临时RenderTexture, 下次进入重新申请
+		RenderTexture.ReleaseTemporary(vp.targetTexture);
 	}
 
 	private void StopGameMusic()
@@ -122,6 +128,7 @@ public class QingkongAd:BasePanel {
             {
                 //加载失败
                 LTToastManager.Instance.ShowToast("广告加载失败");
+                ResumeGameMusic();
                 UIMgr.Instance.PopPanel();
                 if(failCallback!=null)
                 {

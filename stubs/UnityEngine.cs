@@ -53,6 +53,7 @@ namespace UnityEngine
             routines.Clear();
             PlayerPrefs.DeleteAll();
             AndroidJavaObject.calls.Clear();
+            RenderTexture.temporaries.Clear();
             Application.version = "1.0";
             Application.platform = RuntimePlatform.Android;
             SceneManagement.SceneManager.loading = null;
@@ -436,10 +437,17 @@ namespace UnityEngine
 
     public class RenderTexture : Texture
     {
+        // The temporaries handed out and not yet released.
+        public static readonly List<RenderTexture> temporaries = new List<RenderTexture>();
+
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format)
         {
-            return new RenderTexture { width = width, height = height };
+            RenderTexture t = new RenderTexture { width = width, height = height };
+            temporaries.Add(t);
+            return t;
         }
+
+        public static void ReleaseTemporary(RenderTexture temp) => temporaries.Remove(temp);
     }
 
     public class Sprite : Object

@@ -39,6 +39,15 @@ public class LoginTests : GameTest
     }
 
     [Fact]
+    public void IPhoneShowsTheSignInButtonsWithoutTheActivity()
+    {
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        Login login = StartLogin();
+        Assert.True(login.btnLogin.activeSelf && login.btnGuest.activeSelf);
+        Assert.Empty(AndroidJavaObject.calls);
+    }
+
+    [Fact]
     public void NewerVersionWaitsForTheUpdateAndCloseResumesSignIn()
     {
         server.data["version_code"] = 11;

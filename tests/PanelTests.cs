@@ -164,6 +164,8 @@ public class PanelTests : GameTest
         Assert.True(failed);
         Assert.Equal("广告加载失败", Toast());
         Assert.Null(GameObject.Find("QingkongAd"));
+        Assert.True(SoundMgr.Instance.GetComponent<AudioSource>().isPlaying);
+        Assert.Empty(RenderTexture.temporaries);
     }
 
     [Fact]
