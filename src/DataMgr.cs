@@ -10,7 +10,7 @@ public class DataMgr : MonoSingleton<DataMgr>
     public int versionCode;
     public UpdateConfig updateInfo;
     public string deviceId;
-    public string deviceMode;
+    public string deviceModel;
     public TextConfig textconfig = new TextConfig();
     public UserInfoConfig userinfo;
     public int[] withdrawColumnConfig;

@@ -247,18 +247,18 @@ public class Login : MonoBehaviour
         var resp = strs[0];
         var channel = strs[1];
         var deviceId = strs[2];
-        var rephoneModesp = strs[3];
+        var phoneModel = strs[3];
         var isRoot = strs[4];
 
         Debug.Log(str);
         Debug.Log("resp===>" + resp);
         Debug.Log("channel===>" + channel);
         Debug.Log("deviceId===>" + deviceId);
-        Debug.Log("rephoneModesp===>" + rephoneModesp);
+        Debug.Log("phoneModel===>" + phoneModel);
         Debug.Log("isRoot===>" + isRoot);
         
         MonoSingleton<DataMgr>.Instance.deviceId = deviceId;
-        MonoSingleton<DataMgr>.Instance.deviceMode = rephoneModesp;
+        MonoSingleton<DataMgr>.Instance.deviceModel = phoneModel;
 
         WxLoginRespConfig config = JsonUtility.FromJson<WxLoginRespConfig>(strs[0]);
         MonoSingleton<NetWorkMgr>.Instance.ServerLogin(
@@ -267,7 +267,7 @@ public class Login : MonoBehaviour
             config.headimgurl,
             channel,
             deviceId,
-            rephoneModesp,
+            phoneModel,
             isRoot,
             MonoSingleton<DataMgr>.Instance.versionCode.ToString(),
             () =>

@@ -78,7 +78,7 @@ public class LoginTests : GameTest
         login.WxLoginSuccess("{\"openid\":\"wx_demo\",\"nickname\":\"阿明\",\"headimgurl\":\"h.png\"}|wx|dev-1|Mi 10|1");
         Program.Wait(0.2f);
         Assert.Equal("dev-1", DataMgr.Instance.deviceId);
-        Assert.Equal("Mi 10", DataMgr.Instance.deviceMode);
+        Assert.Equal("Mi 10", DataMgr.Instance.deviceModel);
         JToken account = server.data["accounts"]["wx_demo"];
         string[] fields = { "nickname", "headimgurl", "channel", "device_id", "model", "is_root" };
         Assert.Equal("阿明|h.png|wx|dev-1|Mi 10|1", string.Join("|", fields.Select(k => (string)account[k])));
