@@ -338,7 +338,7 @@ public class Login : MonoBehaviour
                 // The index picks the text for RefreshUI: 1 is the privacy policy, 2 the user
                 // agreement and 3 the help.
                 MonoSingleton<DataMgr>.Instance.textconfig.index = 1;
-                textPanel.gameObject.SetActive(true);
+                textPanel.SetActive(true);
                 RefreshUI();
             }, "privacy_policy"
         );
@@ -350,7 +350,7 @@ public class Login : MonoBehaviour
             () =>
             {
                 MonoSingleton<DataMgr>.Instance.textconfig.index = 2;
-                textPanel.gameObject.SetActive(true);
+                textPanel.SetActive(true);
                 RefreshUI();
             }, "user_agreement"
         );
@@ -362,15 +362,15 @@ public class Login : MonoBehaviour
         Dictext.text = "";
         if (MonoSingleton<DataMgr>.Instance.textconfig.index == 1)
         {
-            Dictext.GetComponent<Text>().text = MonoSingleton<DataMgr>.Instance.textconfig.privacy_policy;
+            Dictext.text = MonoSingleton<DataMgr>.Instance.textconfig.privacy_policy;
         }
         else if (MonoSingleton<DataMgr>.Instance.textconfig.index == 2)
         {
-            Dictext.GetComponent<Text>().text = MonoSingleton<DataMgr>.Instance.textconfig.user_agreement;
+            Dictext.text = MonoSingleton<DataMgr>.Instance.textconfig.user_agreement;
         }
         else if(MonoSingleton<DataMgr>.Instance.textconfig.index == 3)
         {
-            Dictext.GetComponent<Text>().text = MonoSingleton<DataMgr>.Instance.textconfig.help;
+            Dictext.text = MonoSingleton<DataMgr>.Instance.textconfig.help;
         }
     }
 

@@ -19,15 +19,15 @@ public class TextPanel : BasePanel
         Dictext.text = "";
         if (DataMgr.Instance.textconfig.index == 1)
         {
-            Dictext.GetComponent<Text>().text = DataMgr.Instance.textconfig.privacy_policy;
+            Dictext.text = DataMgr.Instance.textconfig.privacy_policy;
         }
         else if (DataMgr.Instance.textconfig.index == 2)
         {
-            Dictext.GetComponent<Text>().text = DataMgr.Instance.textconfig.user_agreement;
+            Dictext.text = DataMgr.Instance.textconfig.user_agreement;
         }
         else if (DataMgr.Instance.textconfig.index == 3)
         {
-            Dictext.GetComponent<Text>().text = DataMgr.Instance.textconfig.help;
+            Dictext.text = DataMgr.Instance.textconfig.help;
         }
     }
 
