@@ -17,23 +17,23 @@ public class QingkongAdWebView : BasePanel
         {
             // The smaller of the two ratios to 1440x2560 is used, e.g. 1080x2400 gives 0.75 and
             // 0.9375, so 0.75.
-            float bili = Screen.width / 1440.0f;
-            float bili2 = Screen.height / 2560.0f;
-            float bili3 = 1;
-            if(bili>bili2)
+            float widthRatio = Screen.width / 1440.0f;
+            float heightRatio = Screen.height / 2560.0f;
+            float ratio = 1;
+            if(widthRatio>heightRatio)
             {
-                bili3=bili2;
+                ratio=heightRatio;
             }
             else
             {
-                bili3 = bili;
+                ratio = widthRatio;
             }
             GameObject webViewgo = new GameObject("UniWebView");
             webViewgo.transform.position = new Vector3(0,0,0);
             webView = webViewgo.AddComponent<UniWebView>();
             // The frame is offset by bgTop's height times that factor and shrunk by the same
             // amount, e.g. a 200 bar at 0.75 gives 150.
-            webView.Frame = new Rect(0, bgTop.gameObject.GetComponent<RectTransform>().rect.height * bili3, Screen.width, Screen.height - bgTop.gameObject.GetComponent<RectTransform>().rect.height* bili3);
+            webView.Frame = new Rect(0, bgTop.gameObject.GetComponent<RectTransform>().rect.height * ratio, Screen.width, Screen.height - bgTop.gameObject.GetComponent<RectTransform>().rect.height* ratio);
         }
         webView.Load(DataMgr.Instance.qingkongAdInfo.jump_url);
         webView.Show();
