@@ -60,7 +60,7 @@ public class Login : MonoBehaviour
         });
     }
 
-    void GetWithdrawControl(System.Action callback = null)
+    void GetWithdrawControl(Action callback = null)
     {
         // The version code is the version string times ten, e.g. "1.2" gives 12. The version must
         // have at most one decimal place, since "1.25" gives "12.5" and int.Parse throws on that.

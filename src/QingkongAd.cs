@@ -43,7 +43,7 @@ public class QingkongAd:BasePanel {
 
 	//agd-func-announce
     private bool isLoadOK;
-	public override void OnEnter(System.Action f1 = null, System.Action f2 = null)
+	public override void OnEnter(Action f1 = null, Action f2 = null)
 	{
 		gameObject.SetActive(true);
         // Reset on every entry: the video gets five seconds to start playing before the panel
@@ -266,7 +266,7 @@ public class QingkongAd:BasePanel {
         else
         {
             //这里打开内置浏览器
-            UIMgr.Instance.PushPanel("QingkongAdWebView", default, default);
+            UIMgr.Instance.PushPanel("QingkongAdWebView");
         }
 	}
 

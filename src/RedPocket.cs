@@ -12,7 +12,7 @@ public class RedPocket : BasePanel
     public override void OnEnter(Action f1 = null, Action f2 = null)
     {
         base.OnEnter(null, null);
-        SoundMgr.Instance.PlayMusic("RedPocket"); ;
+        SoundMgr.Instance.PlayMusic("RedPocket");
         ADMgr.Instance.Load(DataMgr.Instance.GetAdIdByAdIndex(1, 2));
         ADMgr.Instance.Load(DataMgr.Instance.GetAdIdByAdIndex(1, 1));
         ADMgr.Instance.Load(DataMgr.Instance.GetAdIdByAdIndex(1, 3));
