@@ -15,35 +15,35 @@ public class OrderDetail : BasePanel
     {
         // Each shown order adds 250 to the height, with a minimum of 1850 and a fixed width of
         // 1300. For example, 10 orders give 2500, while 5 give 1250, which is raised to 1850.
-        int height = 1850;
-        int val = 0;
-        List<OrderDetailConfig> ls = MonoSingleton<DataMgr>.Instance.orderDetails;
+        int minHeight = 1850;
+        int height = 0;
+        List<OrderDetailConfig> orders = MonoSingleton<DataMgr>.Instance.orderDetails;
 
-        if (ls != null && ls.Count > 0)
+        if (orders != null && orders.Count > 0)
         {
             // At most 30 orders are shown, so orderDetailItems needs 30 entries once the list
             // reaches that size.
             for (int i = 0; i < 30; ++i)
             {
-                if (i < ls.Count)
+                if (i < orders.Count)
                 {
                     orderDetailItems[i].SetActive(true);
-                    orderDetailItems[i].GetComponent<OrderDetailItem>().RefreshUI(ls[i]);
-                    val = val + 250;
+                    orderDetailItems[i].GetComponent<OrderDetailItem>().RefreshUI(orders[i]);
+                    height = height + 250;
                 }
             }
         }
         else
         {
-            val = 0;
+            height = 0;
         }
 
-        if (val < height)
+        if (height < minHeight)
         {
-            val = height;
+            height = minHeight;
         }
 
-        contentTransform.sizeDelta = new Vector2(1300, val);
+        contentTransform.sizeDelta = new Vector2(1300, height);
     }
 
     public void OnClose()
