@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -27,8 +26,8 @@ public class OrderDetailItem : MonoBehaviour
         }
 
         sendTime.text = "申请时间:" + Utils.ConvertLongToDateTime(data.time).ToString("yyyy-MM-dd HH:mm:ss");
-        // The amount goes through Convert.ToSingle with two decimals, e.g. 5 shows as "5.00元".
-        cashVal.text = Convert.ToSingle(data.amount).ToString("F2") + "元";
+        // The amount shows two decimals, e.g. 5 shows as "5.00元".
+        cashVal.text = data.amount.ToString("F2") + "元";
 
         // Status 1 to 3 means pending, 11 means paid and shows the payment time, and 12 means
         // failed. Other codes leave the previous text in place.
